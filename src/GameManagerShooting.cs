@@ -85,7 +85,7 @@ public class GameManagerShooting : MonoBehaviourPunCallbacks
 	{
 		UI.SetActive(false);
 		GameObject spawnedPlayerPrefab = PhotonNetwork.Instantiate("Player", SpawnPoint[ColorNo].position, SpawnPoint[ColorNo].rotation);
-		spawnedPlayerPrefab.GetComponent<PhotonView>().RPC("SelectTeam", RpcTarget.AllBuffered, ColorNo, "test");
+		spawnedPlayerPrefab.GetComponent<PhotonView>().RPC("SelectTeam", RpcTarget.AllBuffered, ColorNo, "test", "");
 		if(ShootingRange) {
 			spawnedPlayerPrefab.GetComponent<PlayerMovement>().ShootingRange = true;	
 		}

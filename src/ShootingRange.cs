@@ -7,7 +7,7 @@ using UnityEngine.Networking;
 using System.IO;
 using System;
 using Photon.Pun;
-public class ShootingRange : MonoBehaviour, Interactable
+public class ShootingRange : MonoBehaviour, IInteractible
 {
     [SerializeField] GameObject Target;
     [SerializeField] int SoldiersCount;

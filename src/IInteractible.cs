@@ -1,0 +1,4 @@
+public interface IInteractible
+{
+    void Interact();
+}

@@ -1,0 +1,8 @@
+using UnityEngine;
+using TMPro;
+
+public class KillNotifi : MonoBehaviour
+{
+    public TMP_Text Killer;
+    public TMP_Text Dead;
+}
