@@ -104,7 +104,7 @@ public static class Host
         Vector3 now = player.playerCamera.forward, wanted = (target.position - player.playerCamera.position).normalized;
         var yaw = (MathF.Atan2(wanted.x, wanted.z) - MathF.Atan2(now.x, now.z)) * Mathf.Rad2Deg;
         yaw = ((yaw % 360) + 540) % 360 - 180;
-        var pitch = (MathF.Asin(now.y) - MathF.Asin(wanted.y)) * Mathf.Rad2Deg;
+        var pitch = (MathF.Asin(wanted.y) - MathF.Asin(now.y)) * Mathf.Rad2Deg;
         Frame(null, yaw / sensitivity, pitch / sensitivity);
     }
 }

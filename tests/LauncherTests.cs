@@ -6,7 +6,15 @@ public class LauncherTests
     [Fact]
     public void StaysWithoutDataJson()
     {
-        Play.Run(null, "wait 0.2");
+        Play.Run("Launcher", null, "wait 0.2");
         Assert.NotNull(GameObject.Find("GameType"));
+    }
+
+    [Fact]
+    public void OpensTheSceneThatGameTypeNames()
+    {
+        Play.Run("Launcher", "{\"gameType\":\"ShootingRange\"}", "wait 0.2");
+        Assert.Null(GameObject.Find("GameType"));
+        Assert.NotNull(GameObject.Find("ShootingRange"));
     }
 }

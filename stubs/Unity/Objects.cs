@@ -51,7 +51,7 @@ namespace UnityEngine
         public GameObject(string name = "New Game Object")
         {
             this.name = name;
-            transform = AddComponent<Transform>();
+            components.Add(transform = new Transform { gameObject = this });
             all.Add(this);
         }
 
