@@ -322,7 +322,8 @@ private int rand;
 		}
 
 
-		if(Round.GetValue() >= 12) {
+		if(Round.GetValue() >= 12 && !gameEnded) {
+			gameEnded = true;
 			StartCoroutine(GameEnd());
 		}
 		foreach (var obj in WinningVolume)
@@ -330,7 +331,7 @@ private int rand;
 		obj.weight = Mathf.MoveTowards(obj.weight, 0, 0.5f * Time.deltaTime);
 		}
 		if(Input.GetKeyDown(KeyCode.J)) {
-			photonView.RPC("TeamWinsv", RpcTarget.AllBufferedViaServer, 0);
+			photonView.RPC("TeamWinsv", RpcTarget.AllBufferedViaServer, 0, false);
 		}
 
 		
@@ -478,6 +479,7 @@ private int rand;
 
 
 	bool PuanDelay = true;
+	bool gameEnded;
 	IEnumerator WinDelay() {
 		PuanDelay = false;
 		

@@ -44,6 +44,11 @@ public class Gun : MonoBehaviourPunCallbacks
             {
                 interactible.Interact();
             }
+            BoneScript bone = hit.collider.GetComponent<BoneScript>();
+            if (Input.GetKey(KeyCode.F) && bone != null)
+            {
+                bone.Interact();
+            }
         }
     }
 
@@ -70,7 +75,20 @@ public class Gun : MonoBehaviourPunCallbacks
             target.SR.score.SetValue(target.SR.score.GetValue() + 1);
             target.NextTarget();
         }
+        BoneScript bone = hit.collider.GetComponent<BoneScript>();
+        if (bone != null)
+        {
+            bone.Player.photonView.RPC("ShootedRPC", RpcTarget.All, PM.ColorList, photonView.name, photonView.ViewID);
+            bone.Player.photonView.RPC("DamageRPC", RpcTarget.All, bone.Damage);
+        }
         PhotonNetwork.Instantiate("BulletHole", hit.point, Quaternion.identity);
+    }
+
+    [PunRPC]
+    void DamageRPC(int damage)
+    {
+        PlayerMovement player = GetComponent<PlayerMovement>();
+        player.health.SetValue(player.health.GetValue() - damage);
     }
 
     void ShowAmmo()

@@ -53,6 +53,7 @@ public class RangeTests
         {
             var screen = Play.Run("ShootingRange", api == null ? null : Ticket, "wait 0.5", "click JoinButton", "wait 0.2", "F", "wait 0.5");
             Assert.Contains(message, screen.Replace("\r", ""));
+            Assert.True(Cursor.visible && !Play.Me.enabled && !Play.Me.GetComponent<Gun>().enabled);
         }
         finally { Environment.SetEnvironmentVariable("GAME_API", Play.Api); }
     }

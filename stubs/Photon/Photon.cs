@@ -152,12 +152,14 @@ namespace Photon.Pun
 
         static Player Actor(int number) => actors.TryGetValue(number, out var p) ? p : actors[number] = new Player { ActorNumber = number };
 
-        static void Callback(Action<MonoBehaviourPunCallbacks> call) => inbox.Enqueue(() =>
+        static void Callback(Action<MonoBehaviourPunCallbacks> call) => inbox.Enqueue(() => Dispatch(call));
+
+        static void Dispatch(Action<MonoBehaviourPunCallbacks> call)
         {
             foreach (var target in Object.FindObjectsOfType<MonoBehaviourPunCallbacks>())
                 try { call(target); }
                 catch (Exception e) { Debug.LogError(e); }
-        });
+        }
 
         public static void ConnectUsingSettings()
         {
@@ -167,6 +169,7 @@ namespace Photon.Pun
                 handler.AddComponent<PhotonHandler>();
                 Object.DontDestroyOnLoad(handler);
             }
+            Disconnect();
             inLobby = inRoom = false;
             PlayerList = new Player[0];
             if (!OfflineMode)
@@ -182,6 +185,7 @@ namespace Photon.Pun
                     Callback(c => c.OnDisconnected(DisconnectCause.ExceptionOnConnect));
                     return;
                 }
+                var mine = connection;
                 var stream = connection.GetStream();
                 writer = new StreamWriter(stream) { AutoFlush = true };
                 var reader = new StreamReader(stream);
@@ -192,11 +196,11 @@ namespace Photon.Pun
                         for (string line; (line = reader.ReadLine()) != null;)
                         {
                             var message = JsonDocument.Parse(line).RootElement.Clone();
-                            inbox.Enqueue(() => Receive(message));
+                            inbox.Enqueue(() => { if (connection == mine) Receive(message); });
                         }
                     }
                     catch (Exception) { }
-                    inbox.Enqueue(Lost);
+                    inbox.Enqueue(() => { if (connection == mine) Lost(); });
                 }) { IsBackground = true }.Start();
             }
             else LocalPlayer = Actor(1);
@@ -225,9 +229,11 @@ namespace Photon.Pun
 
         public static void Disconnect()
         {
+            if (IsConnected) Callback(c => c.OnDisconnected(DisconnectCause.DisconnectByClientLogic));
             IsConnected = false;
-            if (OfflineMode) Callback(c => c.OnDisconnected(DisconnectCause.DisconnectByClientLogic));
             connection?.Close();
+            connection = null;
+            writer = null;
         }
 
         public static GameObject Instantiate(string prefabName, Vector3 position, Quaternion rotation, byte group = 0)
@@ -268,11 +274,11 @@ namespace Photon.Pun
 
         static void Lost()
         {
-            if (inRoom) Callback(c => c.OnLeftRoom());
-            else if (inLobby) Callback(c => c.OnLeftLobby());
+            if (inRoom) Dispatch(c => c.OnLeftRoom());
+            else if (inLobby) Dispatch(c => c.OnLeftLobby());
             inRoom = inLobby = IsConnected = false;
             writer = null;
-            Callback(c => c.OnDisconnected(DisconnectCause.ServerTimeout));
+            Dispatch(c => c.OnDisconnected(DisconnectCause.ServerTimeout));
         }
 
         static void Receive(JsonElement m)
@@ -280,7 +286,7 @@ namespace Photon.Pun
             switch (m.GetProperty("op").GetString())
             {
                 case "joinFailed":
-                    Callback(c => c.OnJoinRoomFailed(32765, "Game full"));
+                    Dispatch(c => c.OnJoinRoomFailed(32765, "Game full"));
                     return;
                 case "event":
                     Event(m.GetProperty("data"));
@@ -292,9 +298,9 @@ namespace Photon.Pun
             {
                 LocalPlayer = actor;
                 inRoom = true;
-                Callback(c => c.OnJoinedRoom());
+                Dispatch(c => c.OnJoinedRoom());
             }
-            else if (m.GetProperty("op").GetString() == "entered") Callback(c => c.OnPlayerEnteredRoom(actor));
+            else if (m.GetProperty("op").GetString() == "entered") Dispatch(c => c.OnPlayerEnteredRoom(actor));
         }
 
         static void Event(JsonElement data)

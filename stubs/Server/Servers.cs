@@ -78,6 +78,7 @@ namespace Server
             public List<Client> clients = new List<Client>();
             public List<(int view, string line)> buffer = new List<(int, string)>();
             public int lastActor;
+            public string name;
         }
 
         static readonly Dictionary<string, Room> rooms = new Dictionary<string, Room>();
@@ -117,6 +118,7 @@ namespace Server
                     if (room == null) return;
                     room.clients.Remove(this);
                     Tell("left");
+                    if (room.clients.Count == 0) rooms.Remove(room.name);
                 }
             }
 
@@ -125,7 +127,7 @@ namespace Server
                 if (message.GetProperty("op").GetString() == "join")
                 {
                     var name = message.GetProperty("room").GetString();
-                    var joining = rooms.TryGetValue(name, out var r) ? r : rooms[name] = new Room();
+                    var joining = rooms.TryGetValue(name, out var r) ? r : rooms[name] = new Room { name = name };
                     if (joining.clients.Count >= message.GetProperty("max").GetInt32())
                     {
                         Send("{\"op\":\"joinFailed\"}");
@@ -138,6 +140,7 @@ namespace Server
                     Tell("joined");
                     return;
                 }
+                if (room == null) return;
                 var data = message.GetProperty("data");
                 var view = data.GetProperty("view").GetInt32();
                 if (data.GetProperty("kind").GetString() == "destroy") room.buffer.RemoveAll(e => e.view == view);
