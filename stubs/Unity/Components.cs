@@ -81,11 +81,10 @@ namespace UnityEngine
     public class Animator : Behaviour
     {
         readonly Dictionary<string, object> parameters = new Dictionary<string, object>();
-        public readonly Dictionary<int, float> layerWeights = new Dictionary<int, float>();
+        readonly Dictionary<int, float> layerWeights = new Dictionary<int, float>();
         public void SetBool(string name, bool value) => parameters[name] = value;
         public bool GetBool(string name) => parameters.TryGetValue(name, out var v) && (bool)v;
         public void SetInteger(string name, int value) => parameters[name] = value;
-        public int GetInteger(string name) => parameters.TryGetValue(name, out var v) ? (int)v : 0;
         public void SetFloat(string name, float value) => parameters[name] = value;
         public void SetTrigger(string name) => parameters[name] = true;
         public void SetLayerWeight(int layerIndex, float weight) => layerWeights[layerIndex] = weight;

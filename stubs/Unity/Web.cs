@@ -23,7 +23,6 @@ namespace UnityEngine
     {
         internal Task task;
         internal override bool Done => task.IsCompleted;
-        public bool isDone => Done;
     }
 }
 
