@@ -2,7 +2,6 @@
 // runs the frames at 50 a second, takes a step of input a line from stdin and prints the screen.
 using System;
 using System.Collections.Generic;
-
 using System.Globalization;
 using System.IO;
 using System.Linq;
