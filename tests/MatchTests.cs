@@ -51,7 +51,7 @@ public class MatchTests
         Assert.Contains("[Health] -20", screens[0]);
         Assert.Contains("[RedPoints] 4", screens[0]);
         var alice = Player("alice");
-        Assert.Equal((1, 1, 0f), (Player("bob").KillCount.GetValue(), alice.KillerNo, alice.GetComponent<PlayerMovement>().targetAlpha));
+        Assert.Equal((1, 1, 0f), (Player("bob").KillCount.GetValue(), alice.KillerNo, alice.targetAlpha));
         Assert.Equal((100, false, 1), (alice.health.GetValue(), alice.IsDead, Manager.Round.GetValue()));
         Assert.Empty(GameObject.FindGameObjectsWithTag("bulletHole"));
     }

@@ -11,7 +11,7 @@ public class RangeTests
     [Fact]
     public void LobbyJoinSpawnsThePlayerInATeamColour()
     {
-        var screen = Play.Run("Launcher", Ticket, "wait 0.5");
+        Play.Run("Launcher", Ticket, "wait 0.5");
         Assert.NotNull(GameObject.Find("item(Clone)"));
         Assert.Contains("TeamSelected!", Play.Run(null, null, "click JoinButton", "wait 0.2"));
         var me = Play.Me;
