@@ -108,6 +108,7 @@ public class ShootingRange : MonoBehaviour, IInteractible
         if(score.GetValue()==SoldiersCount)
         {
             Destroy(a);
+            CancelInvoke("TimeLoop");
             StartCoroutine(Upload());
         }
         Debug.Log("All Units Spawned Game Closes");

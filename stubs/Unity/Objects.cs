@@ -160,6 +160,7 @@ namespace UnityEngine
         }
 
         public void Invoke(string methodName, float time) => Engine.invokes.Add((this, methodName, Time.time + time));
+        public void CancelInvoke(string methodName) => Engine.invokes.RemoveAll(i => i.owner == this && i.method == methodName);
         public Coroutine StartCoroutine(string methodName) => StartCoroutine((IEnumerator)Send(methodName));
 
         public Coroutine StartCoroutine(IEnumerator routine)
