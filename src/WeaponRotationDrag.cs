@@ -10,11 +10,11 @@ public class WeaponRotationDrag : MonoBehaviour
     public float dragThreshold = -5f;
     public float smooth = 5.0f;
 
-    private Quaternion localRotation;
+    private Vector3 localRotation;
 
     private void Start()
     {
-        localRotation = transform.localRotation;
+        localRotation = transform.localEulerAngles;
     }
 
     private void Update()
@@ -27,10 +27,9 @@ public class WeaponRotationDrag : MonoBehaviour
     {
         float XY = Input.GetAxis("Vertical") * Movementdrag;
         float XX = Input.GetAxis("Horizontal") * Movementdrag;
-        if (drag >= 0)
+        if (dragThreshold >= 0)
         {
-            // Clamps to [-dragThreshold, dragThreshold]; with the default -5 the bounds invert and
-            // every value is forced to -5 or 5.
+            // Clamps to within dragThreshold of zero, whatever its sign.
             XX = XX > dragThreshold ? dragThreshold : XX;
             XX = XX < -dragThreshold ? -dragThreshold : XX;
             XY = XY > dragThreshold ? dragThreshold : XY;
@@ -44,8 +43,6 @@ public class WeaponRotationDrag : MonoBehaviour
             XY = XY > -dragThreshold ? -dragThreshold : XY;
         }
 
-        // Uses quaternion components as Euler angles, so the base is near zero rather than the
-        // actual start angles.
         Quaternion tRot = Quaternion.Euler(localRotation.x, localRotation.y + XX, localRotation.z + XY);
 
         transform.localRotation = Quaternion.Lerp(transform.localRotation, tRot, Time.deltaTime * smooth);
@@ -56,7 +53,7 @@ public class WeaponRotationDrag : MonoBehaviour
         // Mouse X is negated so the weapon lags opposite to the turn.
         float XX = -Input.GetAxis("Mouse X") * drag;
 
-        if (drag >= 0)
+        if (dragThreshold >= 0)
         {
 
             XX = XX > dragThreshold ? dragThreshold : XX;

@@ -26,7 +26,11 @@ public class PlayerTests
         Assert.InRange(walked, 3, 6);
         Play.Run(null, null, "MouseX=10");
         Assert.InRange(Vector3.Dot(me.forward, Quaternion.Euler(0, 215, 0) * Vector3.forward), 0.99f, 1.01f);
-        Assert.NotEqual(Quaternion.identity, GameObject.Find("test/Camera/FPSCamera/Weapon").transform.localRotation);
+        var weapon = GameObject.Find("test/Camera/FPSCamera/Weapon").transform;
+        Play.Run(null, null, "MouseX=10 for 0.5");
+        Assert.InRange(Vector3.Dot(weapon.forward, weapon.parent.right), 0.99f, 0.9995f);
+        Play.Run(null, null, "wait 2");
+        Assert.InRange(Vector3.Dot(weapon.forward, weapon.parent.right), 0.9999f, 1.01f);
         Play.Run(null, null, "Space");
         Assert.True(me.position.y > 0);
         Play.Run(null, null, "Q for 0.5");

@@ -191,7 +191,16 @@ namespace UnityEngine
             set => localRotation = parent == null ? value : Quaternion.Inverse(parent.rotation) * value;
         }
 
-        public Vector3 localEulerAngles { set => localRotation = Quaternion.Euler(value.x, value.y, value.z); }
+        public Vector3 localEulerAngles
+        {
+            get
+            {
+                var q = localRotation;
+                return new Vector3(MathF.Asin(Mathf.Clamp(2 * (q.w * q.x - q.y * q.z), -1, 1)), MathF.Atan2(2 * (q.w * q.y + q.x * q.z), 1 - 2 * (q.x * q.x + q.y * q.y)),
+                    MathF.Atan2(2 * (q.w * q.z + q.x * q.y), 1 - 2 * (q.x * q.x + q.z * q.z))) * Mathf.Rad2Deg;
+            }
+            set => localRotation = Quaternion.Euler(value.x, value.y, value.z);
+        }
         public Vector3 forward => rotation * Vector3.forward;
         public Vector3 right => rotation * Vector3.right;
 
