@@ -205,7 +205,7 @@ private int rand;
 		JoinButton.SetActive(false);
 		readybuttonclicked = true;
 		logoindex = GameObject.FindGameObjectsWithTag("FindLogo");
-        for (int i = 0; i < PhotonNetwork.PlayerList.Length; i++)
+        for (int i = 0; i < logoindex.Length; i++)
         {
             if(logoindex[i].GetPhotonView().IsMine) {
 				logoindex[i].GetPhotonView().RPC("ReadyRpc",RpcTarget.AllBufferedViaServer);
@@ -229,7 +229,7 @@ private int rand;
 				gameStarted = true;
 			}
 			readyplayers = 0;
-			for(int i = 0; i < PhotonNetwork.PlayerList.Length; i++) {
+			for(int i = 0; i < logoindex.Length; i++) {
 				if(logoindex[i].GetComponent<StartPlayerLogo>().Ready) {
 					readyplayers++;
 				}

@@ -16,6 +16,9 @@ public class MatchTests
     [Fact]
     public void LobbyShowsALogoItsTeamColourAndTheReadyCount()
     {
+        using var earlier = new TcpClient("127.0.0.1", Play.PhotonPort);
+        new StreamWriter(earlier.GetStream()) { AutoFlush = true }.WriteLine("{\"op\":\"join\",\"room\":\"g1\",\"max\":16}");
+        new StreamReader(earlier.GetStream()).ReadLine();
         var screen = Play.Run("Launcher", Play.Data("p1"), "wait 2.5", "set TeamDropdown 2");
         Assert.Contains("[readyPlayersTXT] 1/16", screen);
         var logo = GameObject.Find("item(Clone)");
