@@ -363,7 +363,9 @@ private int rand;
                	AliveTeamCount++;
            		 }
         	}	
-			if((AliveTeamCount <= 1 && playerIndex.Length != 1) || RoundTime.GetValue() <= 0) {
+			if(PhotonNetwork.IsMasterClient && ((AliveTeamCount <= 1 && playerIndex.Length != 1) || RoundTime.GetValue() <= 0)) {
+				teamcheckActive = false;
+				Invoke("TeamCheckDelay", 3);
 				if(RoundTime.GetValue() <= 0) {
 					StartCoroutine(StartNewRound(0, true)); }
 				else {
@@ -412,15 +414,15 @@ private int rand;
 				killerCheckpoint++;
 				
 			}
-			else if(MostKills == RedTeamKills.GetValue()) {
+			if(MostKills == RedTeamKills.GetValue()) {
 				KillerTeam = 1;
 				killerCheckpoint++;
 			}
-			else if(MostKills == YellowTeamKills.GetValue()) {
+			if(MostKills == YellowTeamKills.GetValue()) {
 				KillerTeam = 2;
 				killerCheckpoint++;
 			}
-			else if(MostKills == GreenTeamKills.GetValue()) {
+			if(MostKills == GreenTeamKills.GetValue()) {
 				KillerTeam = 3;
 				killerCheckpoint++;
 			}

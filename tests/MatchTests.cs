@@ -53,6 +53,7 @@ public class MatchTests
         Assert.All(screens, s => Assert.Matches(@"\[Killer\] bob\s+\[Dead\] alice", s));
         Assert.Contains("[Health] -20", screens[0]);
         Assert.Contains("[RedPoints] 4", screens[0]);
+        Assert.All(screens, s => Assert.Equal(2, Regex.Matches(s, "Respawned").Count));
         var alice = Player("alice");
         Assert.Equal((1, 1, 0f), (Player("bob").KillCount.GetValue(), alice.KillerNo, alice.targetAlpha));
         Assert.Equal((100, false, 1), (alice.health.GetValue(), alice.IsDead, Manager.Round.GetValue()));
@@ -98,6 +99,11 @@ public class MatchTests
         Play.Run(null, null, "wait 3.5");
         manager.TeamWinsv(0, true);
         Assert.Equal((2, 2, 2, 0), (manager.BlueTeamWins.GetValue(), manager.RedTeamWins.GetValue(), manager.Round.GetValue(), manager.RedTeamKills.GetValue()));
+        manager.BlueTeamKills.SetValue(1);
+        manager.YellowTeamKills.SetValue(1);
+        Play.Run(null, null, "wait 4.1");
+        manager.TeamWinsv(0, true);
+        Assert.Equal((2, 0, 3), (manager.BlueTeamWins.GetValue(), manager.YellowTeamWins.GetValue(), manager.Round.GetValue()));
         for (var i = 0; i < 101; i++) PhotonNetwork.Instantiate("BulletHole", Vector3.zero, Quaternion.identity);
         Play.Run(null, null, "wait 0.2");
         Assert.InRange(GameObject.FindGameObjectsWithTag("bulletHole").Length, 1, 99);
