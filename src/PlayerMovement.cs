@@ -350,7 +350,7 @@ public class PlayerMovement : MonoBehaviourPunCallbacks
                 AllPlayers.GetComponent<PlayerMovement>().KillCount.SetValue(AllPlayers.GetComponent<PlayerMovement>().KillCount.GetValue() + 1);
             }
         }
-        GameObject killnoti = PhotonNetwork.Instantiate("KillNotifi", Vector3.zero, Quaternion.identity, 0);
+        GameObject killnoti = Instantiate(Resources.Load("KillNotifi", typeof(GameObject)) as GameObject, Vector3.zero, Quaternion.identity);
         killnoti.transform.SetParent(Content.transform);
         switch (backgroundColor)
         {
@@ -377,7 +377,7 @@ public class PlayerMovement : MonoBehaviourPunCallbacks
     {
         GameObject Content = GameObject.Find("MessageContent");
         MessageInput.gameObject.SetActive(false);
-        GameObject message1 = PhotonNetwork.Instantiate("MessagePrefab", Vector3.zero, Quaternion.identity, 0);
+        GameObject message1 = Instantiate(Resources.Load("MessagePrefab", typeof(GameObject)) as GameObject, Vector3.zero, Quaternion.identity);
         message1.transform.SetParent(Content.transform);
         switch (backgroundColor)
         {

@@ -54,6 +54,7 @@ public class MatchTests
         Assert.Contains("[Health] -20", screens[0]);
         Assert.Contains("[RedPoints] 4", screens[0]);
         Assert.All(screens, s => Assert.Equal(2, Regex.Matches(s, "Respawned").Count));
+        Assert.Single(GameObject.FindAll("KillNotifi(Clone)"));
         var alice = Player("alice");
         Assert.Equal((1, 1, 0f), (Player("bob").KillCount.GetValue(), alice.KillerNo, alice.targetAlpha));
         Assert.Equal((100, false, 1), (alice.health.GetValue(), alice.IsDead, Manager.Round.GetValue()));
@@ -77,6 +78,7 @@ public class MatchTests
         var screens = Play.Match(new[] { "wait 5", "T", "set MessageInput hi", "Return", "wait 0.5", "T", "Escape" }, ("p2", Stay));
         Assert.All(screens, s => Assert.Contains("[Message] alice: hi", s));
         Assert.Null(GameObject.Find("MessageInput"));
+        Assert.Single(GameObject.FindAll("MessagePrefab(Clone)"));
         Assert.True(Player("alice").CanPlay);
     }
 

@@ -236,7 +236,7 @@ namespace Photon.Pun
             writer = null;
         }
 
-        public static GameObject Instantiate(string prefabName, Vector3 position, Quaternion rotation, byte group = 0)
+        public static GameObject Instantiate(string prefabName, Vector3 position, Quaternion rotation)
         {
             var id = LocalPlayer.ActorNumber * 1000 + ++lastView;
             Send("others", true, new { kind = "inst", prefab = prefabName, view = id, owner = LocalPlayer.ActorNumber, pos = Floats(position), rot = Floats(rotation) });
