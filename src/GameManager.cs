@@ -142,6 +142,7 @@ public class GameManager : MonoBehaviourPunCallbacks
 
             // Access the playerId
             StartCoroutine(Upload(playerInfo.gamePlayerId));
+            token = playerInfo.token;
 
         }
         else
@@ -191,6 +192,7 @@ public class GameManager : MonoBehaviourPunCallbacks
         }
     }
 private GameInfo gameData;
+private string token;
 
 private int rand;
 
@@ -550,7 +552,7 @@ IEnumerator GameEnd()
     form.AddField("userId", gameData.userId);
     using (UnityWebRequest www = UnityWebRequest.Post("http://localhost:3000/api/game/training", form))
     {
-        www.SetRequestHeader("Authorization", "Bearer first.token");
+        www.SetRequestHeader("Authorization", "Bearer " + token);
         yield return www.SendWebRequest();
 
         if (www.result != UnityWebRequest.Result.Success)
@@ -586,6 +588,7 @@ public class PlayerJson
 {
     public string gamePlayerId;
     public string gameType;
+    public string token;
 }
 
 [Serializable]

@@ -117,7 +117,7 @@ public class MatchTests
         Play.Run("Launcher", Play.Data("p1"), "wait 2.5");
         Manager.Round.SetValue(11);
         var screen = Play.Run(null, null, "J", "wait 1");
-        Assert.Single(Regex.Matches(screen, "result: team1Point=2, team2Point=0, team3Point=0, team4Point=0, gameId=g1, userId=u1; Authorization: Bearer first.token"));
+        Assert.Single(Regex.Matches(screen, "result: team1Point=2, team2Point=0, team3Point=0, team4Point=0, gameId=g1, userId=u1; Authorization: Bearer p1.token"));
         Assert.NotNull(GameObject.Find("ErrorUI"));
     }
 

@@ -26,7 +26,7 @@ public static class Play
         Environment.SetEnvironmentVariable("PHOTON_SERVER", "127.0.0.1:" + PhotonPort);
     }
 
-    public static string Data(string playerId) => "{\"gamePlayerId\":\"" + playerId + "\",\"gameType\":\"Game\"}";
+    public static string Data(string playerId) => "{\"gamePlayerId\":\"" + playerId + "\",\"gameType\":\"Game\",\"token\":\"" + playerId + ".token\"}";
 
     static string Folder(string data)
     {
