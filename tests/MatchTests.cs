@@ -13,12 +13,19 @@ public class MatchTests
     static PlayerMovement Player(string name) => GameObject.Find(name).GetComponent<PlayerMovement>();
     static readonly string[] Stay = { "wait 9" };
 
+    /// <summary>A bare client of the relay in room g1, once the relay has placed it there.</summary>
+    static TcpClient JoinRoom(int port)
+    {
+        var client = new TcpClient("127.0.0.1", port);
+        new StreamWriter(client.GetStream()) { AutoFlush = true }.WriteLine("{\"op\":\"join\",\"room\":\"g1\",\"max\":16}");
+        new StreamReader(client.GetStream()).ReadLine();
+        return client;
+    }
+
     [Fact]
     public void LobbyShowsALogoItsTeamColourAndTheReadyCount()
     {
-        using var earlier = new TcpClient("127.0.0.1", Play.PhotonPort);
-        new StreamWriter(earlier.GetStream()) { AutoFlush = true }.WriteLine("{\"op\":\"join\",\"room\":\"g1\",\"max\":16}");
-        new StreamReader(earlier.GetStream()).ReadLine();
+        using var earlier = JoinRoom(Play.PhotonPort);
         var screen = Play.Run("Launcher", Play.Data("p1"), "wait 2.5", "set TeamDropdown 2");
         Assert.Contains("[readyPlayersTXT] 1/16", screen);
         var logo = GameObject.Find("item(Clone)");
@@ -135,7 +142,7 @@ public class MatchTests
         try
         {
             for (var i = 0; how == "full" && i < 16; i++)
-                new StreamWriter(new TcpClient("127.0.0.1", photon).GetStream()) { AutoFlush = true }.WriteLine("{\"op\":\"join\",\"room\":\"g1\",\"max\":16}");
+                JoinRoom(photon);
             var screen = Play.Run("Launcher", Play.Data(how == "lobby" ? "p9" : "p1"), "wait 2.5");
             server.Kill();
             Assert.Contains("[ErrorText] Connection Lost", screen + Play.Run(null, null, "wait 0.5"));

@@ -283,7 +283,8 @@ namespace Photon.Pun
 
         static void Receive(JsonElement m)
         {
-            switch (m.GetProperty("op").GetString())
+            var op = m.GetProperty("op").GetString();
+            switch (op)
             {
                 case "joinFailed":
                     Dispatch(c => c.OnJoinRoomFailed(32765, "Game full"));
@@ -294,13 +295,13 @@ namespace Photon.Pun
             }
             PlayerList = m.GetProperty("players").EnumerateArray().Select(a => Actor(a.GetInt32())).OrderBy(p => p.ActorNumber).ToArray();
             var actor = Actor(m.GetProperty("actor").GetInt32());
-            if (m.GetProperty("op").GetString() == "joined")
+            if (op == "joined")
             {
                 LocalPlayer = actor;
                 inRoom = true;
                 Dispatch(c => c.OnJoinedRoom());
             }
-            else if (m.GetProperty("op").GetString() == "entered") Dispatch(c => c.OnPlayerEnteredRoom(actor));
+            else if (op == "entered") Dispatch(c => c.OnPlayerEnteredRoom(actor));
         }
 
         static void Event(JsonElement data)
