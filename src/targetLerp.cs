@@ -34,10 +34,7 @@ public class targetLerp : MonoBehaviour
         gunrig.weight = Mathf.Lerp(gunrig.weight, rigTarget, smoothTime);
         if (targettake != null)
         {
-            var a = Vector3.Lerp(this.transform.position, targettake.position, smoothTime);
-            
-            this.transform.position = a;
-            
+            this.transform.position = Vector3.Lerp(this.transform.position, targettake.position, smoothTime);
         }
     }
 }
