@@ -282,14 +282,14 @@ public class PlayerMovement : MonoBehaviourPunCallbacks
     void OpenPlayerList()
     {
         GameObject[] Players = GameObject.FindGameObjectsWithTag("FindPlayer");
-        foreach (GameObject AllPlayers in Players)
+        foreach (GameObject player in Players)
         {
             GameObject playerlistuser = Instantiate(Resources.Load("PlayerInfo", typeof(GameObject)) as GameObject, Vector3.zero, Quaternion.identity, PlayerListContent);
-            playerlistuser.GetComponent<Playerinfo>().PlayerName.text = AllPlayers.gameObject.name;
-            playerlistuser.GetComponent<Playerinfo>().KillTXT.text = AllPlayers.GetComponent<PlayerMovement>().KillCount.GetValue().ToString();
+            playerlistuser.GetComponent<Playerinfo>().PlayerName.text = player.name;
+            playerlistuser.GetComponent<Playerinfo>().KillTXT.text = player.GetComponent<PlayerMovement>().KillCount.GetValue().ToString();
             
-            if(!AllPlayers.GetPhotonView().IsMine)
-            switch (AllPlayers.GetComponent<PlayerMovement>().ColorList)
+            if(!player.GetPhotonView().IsMine)
+            switch (player.GetComponent<PlayerMovement>().ColorList)
             {
                 case 0:
                     playerlistuser.GetComponent<Image>().color = new Color(0, 0, 255, 0.25f);
@@ -343,11 +343,11 @@ public class PlayerMovement : MonoBehaviourPunCallbacks
         }
         GameObject Content = GameObject.Find("KillContent");
         GameObject[] Players = GameObject.FindGameObjectsWithTag("FindPlayer");
-        foreach (GameObject AllPlayers in Players)
+        foreach (GameObject player in Players)
         {
-            if (KillerId == AllPlayers.GetPhotonView().ViewID)
+            if (KillerId == player.GetPhotonView().ViewID)
             {
-                AllPlayers.GetComponent<PlayerMovement>().KillCount.SetValue(AllPlayers.GetComponent<PlayerMovement>().KillCount.GetValue() + 1);
+                player.GetComponent<PlayerMovement>().KillCount.SetValue(player.GetComponent<PlayerMovement>().KillCount.GetValue() + 1);
             }
         }
         GameObject killnoti = Instantiate(Resources.Load("KillNotifi", typeof(GameObject)) as GameObject, Vector3.zero, Quaternion.identity);

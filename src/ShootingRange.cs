@@ -101,13 +101,13 @@ public class ShootingRange : MonoBehaviour, IInteractible
     /// </summary>
     public void SpawnSoldiers()
     {
-        GameObject a =Instantiate(Target,new Vector3(UnityEngine.Random.Range(-5.02f,5.02f),-4,UnityEngine.Random.Range(-20.57699f,-7.57699f)),Quaternion.Euler(-90.0f,0,-180f));
-        a.GetComponent<SRTarget>().SR=this;
+        GameObject soldier =Instantiate(Target,new Vector3(UnityEngine.Random.Range(-5.02f,5.02f),-4,UnityEngine.Random.Range(-20.57699f,-7.57699f)),Quaternion.Euler(-90.0f,0,-180f));
+        soldier.GetComponent<SRTarget>().SR=this;
         // When the score reaches SoldiersCount, the new target is discarded and results are
         // uploaded instead; further spawns only come from targets' NextTarget calls.
         if(score.GetValue()==SoldiersCount)
         {
-            Destroy(a);
+            Destroy(soldier);
             CancelInvoke("TimeLoop");
             StartCoroutine(Upload());
         }
